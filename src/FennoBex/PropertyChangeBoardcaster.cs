@@ -1,0 +1,76 @@
+using System;
+using SynoRel;
+using SynoRel.concurrent;
+using System.Collections.Generic;
+
+namespace FennoBex
+{
+	public class PropertyChangeBoardcaster
+	{
+		/// <summary>
+		/// Callbacks per key; a key's list is removed once its last callback stops.
+		/// </summary>
+		Dictionary<string,List<Action<object>>> propertyChangeCallbacks = new Dictionary<string,List<Action<object>>>(10);
+		private Function<string,bool> containsFn;
+		private Function<string,object> queryFn;
+
+		public PropertyChangeBoardcaster (Function<string,bool> containsFn,Function<string,object> queryFn)
+		{
+			this.queryFn=queryFn;
+			this.containsFn=containsFn;
+		}
+
+		/// <summary>
+		/// Shared scratch field reused by every method, so calls must not overlap.
+		/// </summary>
+		List<Action<object>> opc;
+
+		public void monitorProperty (string key, Action<object> propertyChangeCallback)
+		{
+			
+			if(!propertyChangeCallbacks.TryGetValue(key, out opc)){
+				opc = new List<Action<object>> ();
+				propertyChangeCallbacks.Add (key,opc);
+			}
+			opc.Add(propertyChangeCallback);
+			// A new watcher is called at once with the current value when the key already exists.
+			if (containsFn (key) ) {
+				propertyChangeCallback (queryFn(key));
+			}
+		}
+
+		public void stopMonitoring(string key,Action<object> callback)
+		{
+			if(propertyChangeCallbacks.TryGetValue(key, out opc)){
+				opc.Remove(callback);
+				if(opc.Count==0){
+					propertyChangeCallbacks.Remove (key);
+					opc = null;
+				}
+			}
+		}
+
+		public void issueChange(string key,object value)
+		{
+			if (propertyChangeCallbacks.TryGetValue (key, out opc)) {
+				for (int i = 0; i < opc.Count; i++) {
+					// Indexed loop: a callback that adds a watcher to this key during dispatch is
+					// also called in this pass.
+					opc [i].dispatch (value);
+				}
+			}
+		}
+
+		public IEnumerable<string> monitoredKeys {
+			get { 
+				return propertyChangeCallbacks.Keys;
+			}
+		}
+
+		public void dispose()
+		{
+			// Drops all watchers; the lookup functions stay, so the broadcaster can be reused.
+			propertyChangeCallbacks.Clear();
+		}
+	}
+}

@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using UnityEngine;
+using SynoRel;
+using SynoRel.concurrent;
+
+namespace FennoBex
+{
+	public class SpriteAtlasHolder : MonoBehaviour
+	{
+		public string atlasName = string.Empty;
+		public List<Sprite> sprites = new List<Sprite> ();
+
+		/// <summary>
+		/// Shared by all holders; tryGetSprite looks sprites up only by name.
+		/// </summary>
+		static readonly Dictionary<string, Sprite> spriteMap = new Dictionary<string, Sprite>();
+		static readonly List<SpriteAtlasHolder> holders = new List<SpriteAtlasHolder>();
+
+		public static bool tryGetSprite(string spriteName,out Sprite sprite){
+			return spriteMap.TryGetValue (spriteName, out sprite);
+		}
+	}
+}
