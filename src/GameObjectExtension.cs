@@ -152,6 +152,17 @@ public static class GameObjectExtension{
 	}
 
 	/// <summary>
+	/// The first T on t or up its parents, or null.
+	/// </summary>
+	public static T FindInParents<T>(this Transform t) where T : Component{
+		for (; t != null; t = t.parent){
+			T comp = t.GetComponent<T>();
+			if (comp != null) return comp;
+		}
+		return null;
+	}
+
+	/// <summary>
 	/// An object is never its own descendant. A null ancestor always returns false.
 	/// </summary>
 	public static bool isDescendantOf(this Transform descendant, Transform ancestor){

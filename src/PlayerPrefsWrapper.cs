@@ -189,10 +189,12 @@ public class PlayerPrefsWrapper
     const string HIGHEST_SCORE = "HIGHEST_SCORE";
 
     /// <summary>
-    /// Stores nothing and always returns true.
+    /// Stores the score when it beats the stored one, and returns whether it did.
     /// </summary>
     public static bool SetHighestScore(int score)
     {
+        if (score <= GetHighestScore()) return false;
+        PlayerPrefs.SetInt(HIGHEST_SCORE, score);
         return true;
     }
 

@@ -84,7 +84,7 @@ namespace FennoBex{
             float z = Math.Abs(vec.z);
 
             float maxValue = Math.Max(x, Math.Max(y, z));
-            float midValue = Math.Min(x, y) + Math.Min(y, z);
+            float midValue = x + y + z - maxValue;
             return alpha * maxValue + beta * midValue;
         }
 

@@ -130,9 +130,8 @@ public static class ThreadUtil
         Promise<bool> p = new Promise<bool>();
         executeInThread(() =>
         {
-            // If action throws, resolve is never reached and the future is neither resolved nor
-            // rejected.
-            action();
+            // If action throws, the future is rejected with the exception, which is still logged.
+            try { action(); } catch (System.Exception e) { p.reject(e); throw; }
             p.resolve(true);
         });
 

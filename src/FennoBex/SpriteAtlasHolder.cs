@@ -16,6 +16,25 @@ namespace FennoBex
 		static readonly Dictionary<string, Sprite> spriteMap = new Dictionary<string, Sprite>();
 		static readonly List<SpriteAtlasHolder> holders = new List<SpriteAtlasHolder>();
 
+		void Awake()
+		{
+			holders.Add (this);
+			foreach (var sprite in sprites) {
+				spriteMap [sprite.name] = sprite;
+			}
+		}
+
+		void OnDestroy()
+		{
+			holders.Remove (this);
+			foreach (var sprite in sprites) {
+				Sprite found;
+				if (spriteMap.TryGetValue (sprite.name, out found) && found == sprite) {
+					spriteMap.Remove (sprite.name);
+				}
+			}
+		}
+
 		public static bool tryGetSprite(string spriteName,out Sprite sprite){
 			return spriteMap.TryGetValue (spriteName, out sprite);
 		}

@@ -177,13 +177,13 @@ public class VariableLong : Variable<long> {
     }
 
     /// <summary>
-    /// The subtraction produces a double, as does the implicit conversion below.
+    /// The subtraction produces a long, as does the implicit conversion below.
     /// </summary>
-    public static double operator -(VariableLong a, double b) {
+    public static long operator -(VariableLong a, long b) {
         return a.getValue - b;
     }
 
-    public static implicit operator double(VariableLong a) {
+    public static implicit operator long(VariableLong a) {
         return a.getValue;
     }
 }

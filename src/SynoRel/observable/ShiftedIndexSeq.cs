@@ -50,7 +50,7 @@ public class ShiftedIndexSeq<V> : Seq<V> {
     private void onAdd(int idx, V value) {
         if (startIdx < size) {
             if (idx <= startIdx) {
-                startIdx = startIdx + 1 % size;
+                startIdx = startIdx + 1;
             }
         }
 

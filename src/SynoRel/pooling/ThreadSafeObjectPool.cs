@@ -14,12 +14,12 @@ namespace SynoRel.pooling
         { }
 
         public ThreadSafeObjectPool(concurrent.Function<T> generator, int initSize)
-            : base(generator: generator, disposeFn: (obj) => { }, initSize: initSize)
+            : base(createFn: generator, onPoolDispose: (obj) => { }, initSize: initSize)
         {
         }
 
         public ThreadSafeObjectPool(concurrent.Function<T> generator, concurrent.Procedure<T> disposeFn, int initSize)
-            : base(generator: generator, disposeFn: disposeFn, initSize: initSize)
+            : base(createFn: generator, onPoolDispose: disposeFn, initSize: initSize)
         {
         }
 
@@ -27,7 +27,7 @@ namespace SynoRel.pooling
         /// Deactivation is a no-op in this overload. Only activation and disposal run caller code.
         /// </summary>
         public ThreadSafeObjectPool(concurrent.Function<T> generator, concurrent.Procedure<T> activateFn, concurrent.Procedure<T> disposeFn, int initSize)
-            : base(generator: generator, deactivateFn: (obj) => { }, activateFn: activateFn, disposeFn: disposeFn, initSize: initSize)
+            : base(createFn: generator, deactivateFn: (obj) => { }, activateFn: activateFn, onPoolDispose: disposeFn, initSize: initSize)
         {
         }
 

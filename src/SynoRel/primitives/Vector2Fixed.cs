@@ -35,12 +35,12 @@ namespace SynoRel.primitives
         }
 
         /// <summary>
-        /// The angle is in degrees, and 0 gives Forward (0, 1). The quadrant is rounded, so 315 and
-        /// above, or below -45, matches no case and returns Zero.
+        /// The angle is in degrees, and 0 gives Forward (0, 1). The quadrant is the whole part of
+        /// angle / 90, so 360 and above, or -90 and below, matches no case and returns Zero.
         /// </summary>
         public static Vector2Fixed CreateFromUnitAngle(double angle){
 
-            int quadrant = (int) Math.Round(angle / 90);
+            int quadrant = (int) (angle / 90);
             // The remainder keeps the sign of the angle, so negative angles give a negative
             // convertAngle.
             FixedPoint convertAngle = ((FixedPoint)(angle % 90)) * FixedPoint.PIOver180F;

@@ -1,0 +1,8 @@
+public enum MainGameState {
+    MainMenu,
+    Tutorial,
+    Game,
+    Result,
+    Highscore,
+    Testing
+}

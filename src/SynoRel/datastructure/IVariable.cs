@@ -1,0 +1,7 @@
+namespace SynoRel.datastructure {
+
+public interface IVariable<T> {
+	T getValue { get; }
+	void setValue(T newValue);
+}
+}
