@@ -11,7 +11,7 @@ namespace SynoRel.primitives
         private const int FractionBits = 32;
         private const long OneRaw = 1L << FractionBits;
 
-        public readonly long raw;
+        private readonly long raw;
 
         private FixedPoint(long raw)
         {
@@ -20,7 +20,7 @@ namespace SynoRel.primitives
 
         public static readonly FixedPoint One = new FixedPoint(OneRaw);
         public static readonly FixedPoint Zero = new FixedPoint(0);
-        public static readonly FixedPoint PI = (FixedPoint)Math.PI;
+        private static readonly FixedPoint PI = (FixedPoint)Math.PI;
         public static readonly FixedPoint PIOver180F = (FixedPoint)(Math.PI / 180);
         private static readonly FixedPoint HalfPI = (FixedPoint)(Math.PI / 2);
         private static readonly FixedPoint TwoPI = (FixedPoint)(Math.PI * 2);
