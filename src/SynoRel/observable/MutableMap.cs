@@ -8,26 +8,8 @@ namespace SynoRel.observable {
 /// <summary>
 /// Observable dictionary. Every change is reported through its events.
 /// </summary>
-public class MutableMap<K, V> : Map<K, V> {
+public class MutableMap<K, V> : ObservableBase<K, V>, Map<K, V> {
 	protected Dictionary<K, V> dict = new Dictionary<K, V>();
-
-	private BulkOperationSupport<K, V> bulkOp = new BulkOperationSupport<K, V>();
-
-	public Event<K, V> onAdded {
-		get { return bulkOp.onAdded; }
-	}
-
-	public Event<K, V> onRemoved {
-		get { return bulkOp.onRemoved; }
-	}
-
-	public Event<K, V, V> onUpdated {
-		get { return bulkOp.onUpdated; }
-	}
-
-	public Event<ChangeList<K, V>> onChanged {
-		get { return bulkOp.onChanged; }
-	}
 
 	public virtual bool containsKey(K key) {
 		return dict.ContainsKey(key);
@@ -121,10 +103,8 @@ public class MutableMap<K, V> : Map<K, V> {
 /// <summary>
 /// Observable list.
 /// </summary>
-public class MutableSeq<V> : Seq<V> {
+public class MutableSeq<V> : ObservableBase<int, V>, Seq<V> {
 	private List<V> list;
-
-	private BulkOperationSupport<int, V> bulkOp = new BulkOperationSupport<int, V>();
 
 	public MutableSeq() {
 		list = new List<V>();
@@ -132,22 +112,6 @@ public class MutableSeq<V> : Seq<V> {
 
 	public MutableSeq(IEnumerable<V> values) {
 		list = new List<V>(values);
-	}
-
-	public Event<int, V> onAdded {
-		get { return bulkOp.onAdded; }
-	}
-
-	public Event<int, V> onRemoved {
-		get { return bulkOp.onRemoved; }
-	}
-
-	public Event<int, V, V> onUpdated {
-		get { return bulkOp.onUpdated; }
-	}
-
-	public Event<ChangeList<int, V>> onChanged {
-		get { return bulkOp.onChanged; }
 	}
 
 	public void add(V value) {
@@ -189,32 +153,14 @@ public class MutableSeq<V> : Seq<V> {
 /// <summary>
 /// Reads first, then second, and reports the changes of both.
 /// </summary>
-public class MergedMap<K, V> : Map<K, V> {
+public class MergedMap<K, V> : ObservableBase<K, V>, Map<K, V> {
 	private Map<K, V> first;
 	private Map<K, V> second;
-	private BulkOperationSupport<K, V> bulkOp = new BulkOperationSupport<K, V>();
-
 	public MergedMap(Map<K, V> first, Map<K, V> second) {
 		this.first = first;
 		this.second = second;
 		first.register(bulkOp.bulk, bulkOp.handler);
 		second.register(bulkOp.bulk, bulkOp.handler);
-	}
-
-	public Event<K, V> onAdded {
-		get { return bulkOp.onAdded; }
-	}
-
-	public Event<K, V> onRemoved {
-		get { return bulkOp.onRemoved; }
-	}
-
-	public Event<K, V, V> onUpdated {
-		get { return bulkOp.onUpdated; }
-	}
-
-	public Event<ChangeList<K, V>> onChanged {
-		get { return bulkOp.onChanged; }
 	}
 
 	public bool containsKey(K key) {

@@ -13,6 +13,29 @@ public interface Observable<K, V> {
 	Event<ChangeList<K, V>> onChanged { get; }
 }
 
+/// <summary>
+/// Base of the collections that report their changes through one BulkOperationSupport.
+/// </summary>
+public abstract class ObservableBase<K, V> : Observable<K, V> {
+	protected readonly BulkOperationSupport<K, V> bulkOp = new BulkOperationSupport<K, V>();
+
+	public Event<K, V> onAdded {
+		get { return bulkOp.onAdded; }
+	}
+
+	public Event<K, V> onRemoved {
+		get { return bulkOp.onRemoved; }
+	}
+
+	public Event<K, V, V> onUpdated {
+		get { return bulkOp.onUpdated; }
+	}
+
+	public Event<ChangeList<K, V>> onChanged {
+		get { return bulkOp.onChanged; }
+	}
+}
+
 public interface Map<K, V> : Observable<K, V>, IEnumerable<KeyValuePair<K, V>> {
 	bool containsKey(K key);
 	V this[K key] { get; }

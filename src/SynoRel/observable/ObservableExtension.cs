@@ -49,11 +49,10 @@ public static class ObservableExtension {
 		return new KeyMappedMap<K, K2, V>(map, toKey, fromKey);
 	}
 
-	private class KeyMappedMap<K, K2, V> : Map<K2, V> {
+	private class KeyMappedMap<K, K2, V> : ObservableBase<K2, V>, Map<K2, V> {
 		private Map<K, V> origin;
 		private Function<K, K2> toKey;
 		private Function<K2, K> fromKey;
-		private BulkOperationSupport<K2, V> bulkOp = new BulkOperationSupport<K2, V>();
 
 		public KeyMappedMap(Map<K, V> origin, Function<K, K2> toKey, Function<K2, K> fromKey) {
 			this.origin = origin;
@@ -64,22 +63,6 @@ public static class ObservableExtension {
 				(key, value) => h.onAdd(toKey(key), value),
 				(key, value) => h.onRemove(toKey(key), value),
 				(key, value, oldValue) => h.onUpdate(toKey(key), value, oldValue)));
-		}
-
-		public Event<K2, V> onAdded {
-			get { return bulkOp.onAdded; }
-		}
-
-		public Event<K2, V> onRemoved {
-			get { return bulkOp.onRemoved; }
-		}
-
-		public Event<K2, V, V> onUpdated {
-			get { return bulkOp.onUpdated; }
-		}
-
-		public Event<ChangeList<K2, V>> onChanged {
-			get { return bulkOp.onChanged; }
 		}
 
 		public bool containsKey(K2 key) {
