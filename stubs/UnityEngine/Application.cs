@@ -55,7 +55,14 @@ public static class Application {
 
     internal static bool inFrame;
 
-    static Component[] Ordered() => Component.live.OrderBy(c => c.GetType().GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0).ToArray();
+    static readonly System.Collections.Generic.Dictionary<Type, int> orders = new();
+
+    static int Order(Type t) {
+        if (!orders.TryGetValue(t, out int order)) orders[t] = order = t.GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
+        return order;
+    }
+
+    static Component[] Ordered() => Component.live.OrderBy(c => Order(c.GetType())).ToArray();
 
     static void RunPhase(string message) {
         foreach (Component c in Ordered()) {
