@@ -31,7 +31,7 @@ public class HighscoreScreen : UIPanelElement
             observable.attachSubMap(backButton, "backButton");
             backButton.setLeftClick(new Procedure(delegate () { MainGameStateController.instance.gotoMainMenu(); }));
 
-            onEnable = delegate (bool b) { if (b) { GetHighscore(); } };
+            onEnable = delegate (bool b) { if (b) { GetHighscore(); GetMyHighscore(); } };
         }
 
         ButtonElement backButton = new ButtonElement();

@@ -203,6 +203,16 @@ namespace Game.Tests
             Assert.Equal(6, player.getProperty("score"));
             Assert.Equal(new object[] { 5, 6 }, score);
             Assert.Equal(new[] { "score" }, player.getKeys());
+
+            scope.setProperty("hp", 2);
+            var stats = new MutableMap<string, object>();
+            stats.add("str", 14);
+            stats.add("hp", 9);
+            player.setProperty(stats);
+            Assert.Equal(14, scope.getProperty("player.str"));
+            Assert.False(scope.contains("str"));
+            Assert.Null(scope.getProperty("str"));
+            Assert.Equal(2, scope.getProperty("hp"));
             Object.Destroy(root);
         }
 
@@ -354,7 +364,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SpriteAtlasHolderRegistersSpritesOnAwakeAndDropsThemWhenDestroyed()
+        public void SpriteAtlasHolderRegistersSpritesOnAwakeAndDropsThemWhenTheLastHolderIsDestroyed()
         {
             var coin = new Sprite { name = "fennobex-coin" };
             var template = new GameObject("atlas").AddComponent<SpriteAtlasHolder>();
@@ -364,8 +374,10 @@ namespace Game.Tests
             Assert.Same(coin, sprite);
 
             Object.Destroy(holder.gameObject);
-            Assert.False(SpriteAtlasHolder.tryGetSprite("fennobex-coin", out _));
+            Assert.True(SpriteAtlasHolder.tryGetSprite("fennobex-coin", out sprite));
+            Assert.Same(coin, sprite);
             Object.Destroy(template.gameObject);
+            Assert.False(SpriteAtlasHolder.tryGetSprite("fennobex-coin", out _));
         }
     }
 }

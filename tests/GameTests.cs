@@ -166,6 +166,9 @@ namespace Game.Tests
         public void TestScreenLogsInSubmitsAndShowsMyHighscore()
         {
             Start();
+            Tap("MainMenuUI", "highscoreButton");
+            Assert.Equal("Unavailable", Value("HighscoreScreen", "scoreText"));
+            Tap("HighscoreScreen", "backButton");
             Tap("MainMenuUI", "testButton");
             Assert.Equal(new[] { "TestScreen" }, ShownPanels());
             var log = new StringWriter();
@@ -184,6 +187,8 @@ namespace Game.Tests
                 log.ToString().Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).ToArray());
             Tap("TestScreen", "backButton");
             Assert.Equal(new[] { "MainMenuUI" }, ShownPanels());
+            Tap("MainMenuUI", "highscoreButton");
+            Assert.Equal(3000, Value("HighscoreScreen", "scoreText"));
         }
 
         [Fact]

@@ -29,7 +29,7 @@ namespace FennoBex
 			holders.Remove (this);
 			foreach (var sprite in sprites) {
 				Sprite found;
-				if (spriteMap.TryGetValue (sprite.name, out found) && found == sprite) {
+				if (spriteMap.TryGetValue (sprite.name, out found) && found == sprite && !holders.Exists (h => h.sprites.Contains (sprite))) {
 					spriteMap.Remove (sprite.name);
 				}
 			}

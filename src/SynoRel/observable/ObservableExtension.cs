@@ -65,12 +65,20 @@ public static class ObservableExtension {
 				(key, value, oldValue) => h.onUpdate(toKey(key), value, oldValue)));
 		}
 
+		// Only the keys that toKey gives are in the view: fromKey then toKey brings them back.
+		private bool isMappedKey(K2 key) {
+			return EqualityComparer<K2>.Default.Equals(toKey(fromKey(key)), key);
+		}
+
 		public bool containsKey(K2 key) {
-			return origin.containsKey(fromKey(key));
+			return isMappedKey(key) && origin.containsKey(fromKey(key));
 		}
 
 		public V this[K2 key] {
-			get { return origin[fromKey(key)]; }
+			get {
+				if (!isMappedKey(key)) throw new KeyNotFoundException(key.ToString());
+				return origin[fromKey(key)];
+			}
 		}
 
 		public int count {
