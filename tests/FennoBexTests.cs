@@ -120,15 +120,18 @@ namespace Game.Tests
             timer.registerPrioritsedFrameTimeCallback(MonoTimePriority.Normal, () => log.Add("normal"));
             var removeFixed = timer.registerPrioritsedFixedTimeCallback(MonoTimePriority.Low, () => log.Add("fixed"));
             timer.registerFixedTimeCallback(() => log.Add("plainFixed"));
+            Action removeOnce = null;
+            removeOnce = timer.registerPrioritsedFrameTimeCallback(MonoTimePriority.High, () => removeOnce());
+            timer.registerPrioritsedFrameTimeCallback(MonoTimePriority.High, () => log.Add("high2"));
 
             Application.RunFrame();
-            Assert.Equal("plainFixed fixed plain high normal low", string.Join(" ", log));
+            Assert.Equal("plainFixed fixed plain high high2 normal low", string.Join(" ", log));
 
             log.Clear();
             removeLow();
             removeFixed();
             Application.RunFrame();
-            Assert.Equal("plainFixed plain high normal", string.Join(" ", log));
+            Assert.Equal("plainFixed plain high high2 normal", string.Join(" ", log));
             Object.Destroy(timer.gameObject);
         }
 
@@ -192,6 +195,12 @@ namespace Game.Tests
             scope.stopMonitoring("hp", onHp);
             map["hp"] = 1;
             Assert.DoesNotContain(1, seen);
+            Action<object> once = null;
+            once = v => scope.stopMonitoring("lv", once);
+            scope.monitorProperty("lv", once);
+            scope.monitorProperty("lv", v => seen.Add("lv " + v));
+            scope.setProperty("lv", 4);
+            Assert.Equal("lv 4", seen.Last());
             scope.removeProperty("title");
             Assert.False(scope.contains("title"));
 
@@ -231,6 +240,12 @@ namespace Game.Tests
             Assert.Equal(5, scope.getProperty("player.hp"));
             Assert.Equal(new object[] { 5 }, seen);
             Object.Destroy(root);
+
+            var orphan = PlayerScope(new GameObject("FennoBexTests no scope").transform);
+            orphan.setProperty("hp", 1);
+            Assert.True(System.Threading.Tasks.Task.Run(() => Application.RunFrame()).Wait(5000));
+            Assert.Null(orphan.getProperty("hp"));
+            Object.Destroy(orphan.transform.parent.gameObject);
         }
 
         [Fact]
@@ -312,6 +327,14 @@ namespace Game.Tests
             LocalAssetBundleLoader.instance.loadUI("FennoBexShop").onSuccess(go => ui = go);
             LocalAssetBundleLoader.instance.loadDungeon("FennoBexDungeon").onSuccess(s => dungeon = s);
             Assert.Equal("fennobexshop", ui.name);
+
+            Exception error = null;
+            File.Delete(Path.Combine(bundles, "fennobexlater.ui"));
+            LocalAssetBundleLoader.instance.loadUI("FennoBexLater").onFailure(e => error = e);
+            Assert.StartsWith("Cannot load asset bundle", error.Message);
+            File.WriteAllBytes(Path.Combine(bundles, "fennobexlater.ui"), new byte[] { 3 });
+            LocalAssetBundleLoader.instance.loadUI("FennoBexLater").onSuccess(go => ui = go);
+            Assert.Equal("fennobexlater", ui.name);
 
             dungeon.start();
             Assert.Equal("FennoBexDungeon", SceneManager.GetActiveScene().name);

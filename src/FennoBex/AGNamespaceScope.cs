@@ -40,8 +40,9 @@ namespace FennoBex
 			if (upstreamScope == null) {
 				upstreamScope = transform.parent.FindInParents<MonoScope> ();
 			}
-			// Calls made before a parent scope was found are replayed here in arrival order.
-			while(actionQueue.Count>0){
+			// Calls made before a parent scope was found are replayed here in arrival order; with
+			// no parent they stay queued.
+			while(upstreamScope != null && actionQueue.Count>0){
 				actionQueue.Dequeue ().dispatch ();
 			}
 		}
@@ -62,8 +63,8 @@ namespace FennoBex
 					map.mapKey (key=>concat(prefix,key),
 						key=>key.ReplaceFirst(prefix,string.Empty)));
 			} else {
-				// Queued until Start; if no parent is found there either, the action is queued
-				// again and never runs.
+				// Queued until Start; if no parent is found there either, the action stays queued
+				// and never runs.
 				actionQueue.Enqueue (()=>setProperty (map));
 			}
 		}

@@ -21,7 +21,7 @@ namespace FennoBex
 		}
 
 		/// <summary>
-		/// Shared scratch field reused by every method, so calls must not overlap.
+		/// Shared scratch field reused by monitorProperty and stopMonitoring.
 		/// </summary>
 		List<Action<object>> opc;
 
@@ -52,11 +52,15 @@ namespace FennoBex
 
 		public void issueChange(string key,object value)
 		{
-			if (propertyChangeCallbacks.TryGetValue (key, out opc)) {
-				for (int i = 0; i < opc.Count; i++) {
+			List<Action<object>> callbacks;
+			if (propertyChangeCallbacks.TryGetValue (key, out callbacks)) {
+				for (int i = 0; i < callbacks.Count; i++) {
 					// Indexed loop: a callback that adds a watcher to this key during dispatch is
 					// also called in this pass.
-					opc [i].dispatch (value);
+					Action<object> callback = callbacks [i];
+					callback.dispatch (value);
+					// One that stopped itself or an earlier watcher shifted the rest back by one.
+					if (i < callbacks.Count && callbacks [i] != callback) i--;
 				}
 			}
 		}

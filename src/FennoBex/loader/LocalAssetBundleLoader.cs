@@ -15,8 +15,8 @@ namespace FennoBex.loader
 	{
 		public static readonly LocalAssetBundleLoader instance = new LocalAssetBundleLoader ();
 		/// <summary>
-		/// Keyed by the full lower-cased path and never cleared, so each bundle file is opened at
-		/// most once and later callers share the same future.
+		/// Keyed by the full lower-cased path, so each bundle file is opened at most once and later
+		/// callers share the same future; a failed load is dropped, so a later call tries again.
 		/// </summary>
 		Dictionary<string,FutureWithProgress<AssetBundle>> bundleCache = new Dictionary<string,FutureWithProgress<AssetBundle>>();
 		public LocalAssetBundleLoader ()
@@ -93,11 +93,11 @@ namespace FennoBex.loader
 				return bundleCache[bundlePath];
 			}else{
 				var bundlepromise = new PromiseWithProgress<AssetBundle>();
-				CoroutineExecutor.instance.execute (getAssetBundleAsync(bundlePath,bundlepromise));
-				// The future is cached before the coroutine completes, so concurrent callers get
+				// The future is cached before the coroutine starts, so concurrent callers get
 				// the pending load instead of starting a second one.
 				bundleCache[bundlePath] = bundlepromise.futureWithProgress;
-				return bundleCache[bundlePath];
+				CoroutineExecutor.instance.execute (getAssetBundleAsync(bundlePath,bundlepromise));
+				return bundlepromise.futureWithProgress;
 			}
 		}
 
@@ -107,6 +107,11 @@ namespace FennoBex.loader
 			promise.setProgressFn (()=>loadRequest.progress);
 			yield return loadRequest;
 			var ab = loadRequest.assetBundle;
+			if (ab == null) {
+				bundleCache.Remove (bundlePath);
+				promise.reject (new Exception ("Cannot load asset bundle " + bundlePath));
+				yield break;
+			}
 			promise.resolve (ab);
 		}
 

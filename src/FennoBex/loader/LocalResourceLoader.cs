@@ -56,9 +56,13 @@ namespace FennoBex.loader
 		System.Collections.IEnumerator loadSceneAsync(string sceneName, LoadSceneMode mode, PromiseWithProgress<bool> promise)
 		{
 			var loadRequest = SceneManager.LoadSceneAsync (sceneName, mode);
+			// A scene that is not in the build gives no request and resolves false.
+			if (loadRequest == null) {
+				promise.resolve (false);
+				yield break;
+			}
 			promise.setProgressFn (()=>loadRequest.progress);
 			yield return loadRequest;
-			// Resolves true whenever the operation finishes; there is no false path.
 			promise.resolve (true);
 		}
 

@@ -107,7 +107,10 @@ public class MonoTimeDriven : MonoBehaviour {
 
     private void execute(List<Action> actions) {
         for (int i = 0; i < actions.Count; i++) {
-            actions[i].dispatch();
+            Action action = actions[i];
+            action.dispatch();
+            // A callback that removed itself or an earlier one shifted the rest back by one.
+            if (i < actions.Count && actions[i] != action) i--;
         }
     }
 

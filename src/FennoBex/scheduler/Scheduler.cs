@@ -190,7 +190,7 @@ namespace FennoBex.scheduler {
 				try {
 					callback();
 				} catch (Exception e) {
-					Console.WriteLine(e.Message);
+					LogUtil.logException(e);
 				}
 
 				// The next run is measured from the tick that ran this one. A late tick therefore
