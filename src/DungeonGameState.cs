@@ -64,6 +64,10 @@ public class DungeonGameState : GameFlowState<MainGameState>
                 }
             }));
         }
+        else
+        {
+            gameMain = GameObject.Find("GameMain").GetComponent<GameMain>();
+        }
         
         // Increment the counter by 1
         PlayerPrefsWrapper.IncrementGameCounter();

@@ -79,6 +79,14 @@ namespace Game.Tests
             Assert.Equal("Intermission", SceneManager.GetActiveScene().name);
             Assert.Equal(1f, Time.timeScale);
             Assert.Null(DungeonGameState.instance.gameMain);
+
+            // Entered while the Game scene is already active: its GameMain is taken as it is.
+            SceneManager.LoadScene("Game");
+            Tap("MainMenuUI", "playButton");
+            Send("TutorialUI", "backPanel.onSelect");
+            Assert.NotNull(DungeonGameState.instance.gameMain);
+            Tap("GameUI", "backButton");
+            Assert.Equal("Intermission", SceneManager.GetActiveScene().name);
         }
 
         [Fact]
