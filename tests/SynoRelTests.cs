@@ -316,7 +316,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ShiftedStartMovesOnWhenAnElementIsAddedInFrontOfItInAOneElementView()
+        public void ShiftedStartFollowsAddsAndRemovesInFrontOfIt()
         {
             var seq = new MutableSeq<int>(new[] { 5 });
             var v = new ShiftedIndexSeq<int>(new SortedSeq<int, int>(seq, x => x, true), 0);
@@ -325,6 +325,24 @@ namespace Game.Tests
             Assert.Equal("+1=3 |1", Take());
             Assert.Equal(new[] { 5, 3 }, v.asEnumerable());
             Assert.Equal(5, v[0]);
+
+            // Removing in front of the start, and at the start when it is the last element.
+            seq = new MutableSeq<int>(new[] { 10, 20, 30, 40 });
+            var sorted = new SortedSeq<int, int>(seq, x => x, true);
+            v = new ShiftedIndexSeq<int>(sorted, 2);
+            Watch(v);
+            seq[0] = 50;
+            Assert.Equal("-2=10 |1 +2=50 |1", Take());
+            Assert.Equal(new[] { 30, 40, 50, 20 }, v.asEnumerable());
+            Assert.Equal(30, v[0]);
+            v.shift(3);
+            Take();
+            seq[0] = 25;
+            Assert.Equal("-0=50 |1 +1=25 |1", Take());
+            Assert.Equal(new[] { 20, 25, 30, 40 }, v.asEnumerable());
+            var past = new ShiftedIndexSeq<int>(sorted, 6);
+            Assert.Equal(20, past[0]);
+            Assert.Equal(new[] { 20, 25, 30, 40 }, past.asEnumerable());
         }
     }
 }

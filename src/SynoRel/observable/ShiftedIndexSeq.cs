@@ -46,9 +46,10 @@ public class ShiftedIndexSeq<V> : Seq<V> {
 
     /// <summary>
     /// The origin index is converted after size is incremented, so the modulo uses the new count.
+    /// A start at the end moves on too, so an unshifted view stays unshifted.
     /// </summary>
     private void onAdd(int idx, V value) {
-        if (startIdx < size) {
+        if (startIdx <= size) {
             if (idx <= startIdx) {
                 startIdx = startIdx + 1;
             }
@@ -62,6 +63,9 @@ public class ShiftedIndexSeq<V> : Seq<V> {
         // The index is converted before size drops, while the mapping still matches the element
         // being removed.
         int thisIdx = originIdxToThisIdx(idx);
+        if (idx < startIdx) {
+            startIdx--;
+        }
         size--;
         bulkOp.handler.onRemove(thisIdx, value);
     }
@@ -107,7 +111,7 @@ public class ShiftedIndexSeq<V> : Seq<V> {
     }
 
     public IEnumeratorCV<V> itor {
-        get { return new ShiftedIndexEnumeratorCV<V>(originCol.asEnumerable(), startIdx); }
+        get { return new ShiftedIndexEnumeratorCV<V>(originCol.asEnumerable(), startIdx < size ? startIdx : 0); }
     }
 
     public V this[int idx] {
@@ -130,7 +134,7 @@ public class ShiftedIndexSeq<V> : Seq<V> {
     }
 
     private int thisIdxToOriginIdx(int idx) {
-        if (startIdx >= size && idx >= size) return idx;
+        if (startIdx >= size) return idx;
         // With size 5 and startIdx 3, view index 4 maps to (4+3+5)%5 = 2.
         int idx0 = (idx + startIdx + size) % size;
         return idx0;

@@ -18,8 +18,8 @@ public class BulkObjectPool<T> where T : class {
 
         pool = new ObjectPool<T>(createFn, deactivateFn, activateFn, disposeFn, initSize);
         // The temp pool creates through pool.pop and keeps nothing preloaded, so popping from an
-        // empty temp pool draws from the real pool.
-        tempPool = new ObjectPool<T>(pool.pop, t => {}, this.activateFn, disposeFn, 0);
+        // empty temp pool draws from the real pool, which activates the object once.
+        tempPool = new ObjectPool<T>(pool.pop, t => {}, t => {}, disposeFn, 0);
     }
 
     // begin pool lock
