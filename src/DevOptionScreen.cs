@@ -24,10 +24,9 @@ public class DevOptionScreen : UIPanelElement
 
     private DevOptionScreen()
     {
-        var observable = this;
         // The second argument of attachSubMap is the binding name, which must match the panel's
         // child element.
-        observable.attachSubMap(climaxSlider, "climaxPerSecond");
+        this.attachSubMap(climaxSlider, "climaxPerSecond");
         // The slider starts at the default modifier, but the modifier is not applied until the
         // first change.
         climaxSlider.setSliderValue(DifficultyModifiers.defaultModifier);
@@ -38,7 +37,7 @@ public class DevOptionScreen : UIPanelElement
         };
 
 
-        observable.attachSubMap(climaxDecaySlider, "climaxDecay");
+        this.attachSubMap(climaxDecaySlider, "climaxDecay");
         climaxDecaySlider.setSliderValue(DifficultyModifiers.defaultModifier);
         climaxDecaySlider.onSliderChanged = delegate (float val) {
             float modifier = (val < 1) ? val : Mathf.Pow(val, 2);
@@ -47,7 +46,7 @@ public class DevOptionScreen : UIPanelElement
         };
 
 
-        observable.attachSubMap(coinPerSecond, "coinPerSecond");
+        this.attachSubMap(coinPerSecond, "coinPerSecond");
         coinPerSecond.setSliderValue(DifficultyModifiers.defaultModifier);
         coinPerSecond.onSliderChanged = delegate (float val) {
             float modifier = (val < 1) ? val : Mathf.Pow(val, 2);
@@ -56,7 +55,7 @@ public class DevOptionScreen : UIPanelElement
         };
 
 
-        observable.attachSubMap(scorePerSecond, "scorePerSecond");
+        this.attachSubMap(scorePerSecond, "scorePerSecond");
         scorePerSecond.setSliderValue(DifficultyModifiers.defaultModifier);
         scorePerSecond.onSliderChanged = delegate (float val) {
             float modifier = (val < 1) ? val : Mathf.Pow(val, 2);
@@ -65,7 +64,7 @@ public class DevOptionScreen : UIPanelElement
         };
 
 
-        observable.attachSubMap(diffModifier, "diffModifier");
+        this.attachSubMap(diffModifier, "diffModifier");
         diffModifier.setSliderValue(DifficultyModifiers.defaultModifier);
         diffModifier.onSliderChanged = delegate (float val) {
             float modifier = (val < 1) ? val : Mathf.Pow(val, 2);
@@ -74,13 +73,13 @@ public class DevOptionScreen : UIPanelElement
             diffModifier[sliderValueText] = modifier;
         };
 
-        observable.attachSubMap(deathOnClimax, "deathOnClimax");
+        this.attachSubMap(deathOnClimax, "deathOnClimax");
         deathOnClimax.onToggle = delegate (bool toggle) { Debug.Log("deathOnClimax: " + toggle); GameStandard.deathOnClimax = toggle; };
 
-        observable.attachSubMap(deathOnTurnOff, "deathOnTurnOff");
+        this.attachSubMap(deathOnTurnOff, "deathOnTurnOff");
         deathOnTurnOff.onToggle = delegate (bool toggle) { Debug.Log("deathOnTurnOff: " + toggle); GameStandard.deathOnTurnOff = toggle; };
         
-        observable.attachSubMap(backButton, "backButton");
+        this.attachSubMap(backButton, "backButton");
 
         backButton.setLeftClick(new Procedure(
             delegate ()

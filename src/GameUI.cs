@@ -52,11 +52,9 @@ public class GameUI : UIPanelElement
 
     private GameUI()
     {
-        var observable = this;
-
-        observable.attachSubMap(backButton, "backButton");
+        this.attachSubMap(backButton, "backButton");
         // The option button is bound to the element named "testButton".
-        observable.attachSubMap(optionButton, "testButton");
+        this.attachSubMap(optionButton, "testButton");
 
         backButton.setLeftClick(new Procedure(delegate () { MainGameStateController.instance.gotoMainMenu(); }));
         optionButton.setLeftClick(new Procedure(delegate () { Debug.Log("Option");
@@ -69,7 +67,7 @@ public class GameUI : UIPanelElement
         }));
 
         // The stamina slider is bound to the element named "climaxSlider".
-        observable.attachSubMap(staminaSlider, "climaxSlider");
+        this.attachSubMap(staminaSlider, "climaxSlider");
 
         SetStamina(1f);
     }

@@ -23,12 +23,10 @@ public class HighscoreScreen : UIPanelElement
 
         private HighscoreScreen()
         {
-            var observable = this;
-
             // A null name attaches the Highscore map without a named child.
-            observable.attachSubMap(highscore, null);
+            this.attachSubMap(highscore, null);
 
-            observable.attachSubMap(backButton, "backButton");
+            this.attachSubMap(backButton, "backButton");
             backButton.setLeftClick(new Procedure(delegate () { MainGameStateController.instance.gotoMainMenu(); }));
 
             onEnable = delegate (bool b) { if (b) { GetHighscore(); GetMyHighscore(); } };
@@ -64,9 +62,7 @@ public class HighscoreScreen : UIPanelElement
     {
         public Highscore()
         {
-            var observable = this;
-
-            observable.attachSubMap(scoreView, "highscoreList");
+            this.attachSubMap(scoreView, "highscoreList");
 
             scoreView.setSequence(scoresList);
         }

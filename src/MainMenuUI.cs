@@ -20,15 +20,13 @@ public class MainMenuUI : UIPanelElement
 
     private MainMenuUI()
     {
-        var observable = this;
-
-        observable.attachSubMap(playButton, "playButton");
-        observable.attachSubMap(highscoreButton, "highscoreButton");
+        this.attachSubMap(playButton, "playButton");
+        this.attachSubMap(highscoreButton, "highscoreButton");
 
         playButton.setLeftClick(new Procedure(play));
         highscoreButton.setLeftClick(new Procedure(highscore));
 
-        observable.attachSubMap(testButton, "testButton");
+        this.attachSubMap(testButton, "testButton");
 
         // Goes straight to the state machine with a null param, skipping the controller helpers.
         testButton.setLeftClick(new Procedure(delegate() { MainGameStateController.instance.stateMachine.changeState(MainGameState.Testing, null); }));

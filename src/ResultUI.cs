@@ -38,11 +38,9 @@ public class ResultUI : UIPanelElement
 
     private ResultUI()
     {
-        var observable = this;
+        this.attachSubMap(input, "nameInput");
 
-        observable.attachSubMap(input, "nameInput");
-
-        observable.attachSubMap(homeButton, "homeButton");
+        this.attachSubMap(homeButton, "homeButton");
         homeButton.setLeftClick(new Procedure(delegate {
             // An empty or null name is saved as "Guest".
             var name = string.IsNullOrEmpty(input.currentValue) ? "Guest" : input.currentValue;

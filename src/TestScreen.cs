@@ -23,19 +23,17 @@ public class TestScreen : UIPanelElement
 
     private TestScreen()
     {
-        var observable = this;
-
-        observable.attachSubMap(loginbutton, "loginButton");
+        this.attachSubMap(loginbutton, "loginButton");
         loginbutton.setLeftClick(new Procedure(delegate () { NetClientWrapper.Login(); }));
 
-        observable.attachSubMap(submitScoreButton, "submitScoreButton");
+        this.attachSubMap(submitScoreButton, "submitScoreButton");
         submitScoreButton.setLeftClick(new Procedure(delegate ()
         {
             // Always submits the same fixed name and score of 3000.
             NetClientWrapper.SubmitScore(new Score("Sample Player", 3000));
         }));
 
-        observable.attachSubMap(highscoreButton, "highscoreButton");
+        this.attachSubMap(highscoreButton, "highscoreButton");
         highscoreButton.setLeftClick(new Procedure(delegate ()
         {
             var getHighscoreFuture = NetClientWrapper.GetMyHighscore();
@@ -43,7 +41,7 @@ public class TestScreen : UIPanelElement
             getHighscoreFuture.onFailure(new Procedure<System.Exception>(delegate (System.Exception ex) { Debug.Log(ex.Message); }));
         }));
 
-        observable.attachSubMap(backButton, "backButton");
+        this.attachSubMap(backButton, "backButton");
         // Returns through the state machine with a null param, which MainMenuState ignores.
         backButton.setLeftClick(new Procedure(delegate () { MainGameStateController.instance.stateMachine.changeState(MainGameState.MainMenu, null); }));
     }

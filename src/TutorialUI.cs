@@ -20,9 +20,7 @@ public class TutorialUI : UIPanelElement
 
     private TutorialUI()
     {
-        var observable = this;
-
-        observable.attachSubMap(backPanel, "backPanel");
+        this.attachSubMap(backPanel, "backPanel");
 
         backPanel.setSelectCallback(new Procedure(delegate() { MainGameStateController.instance.gotoGame(); }));
     }
