@@ -115,14 +115,14 @@ namespace Game.Tests
             var timer = new GameObject("FennoBexTests timer").AddComponent<MonoTimeDriven>();
             var log = new List<string>();
             timer.registerFrameTimeCallback(() => log.Add("plain"));
-            var removeLow = timer.registerPrioritsedFrameTimeCallback(MonoTimePriority.Low, () => log.Add("low"));
-            timer.registerPrioritsedFrameTimeCallback(MonoTimePriority.High, () => log.Add("high"));
-            timer.registerPrioritsedFrameTimeCallback(MonoTimePriority.Normal, () => log.Add("normal"));
-            var removeFixed = timer.registerPrioritsedFixedTimeCallback(MonoTimePriority.Low, () => log.Add("fixed"));
+            var removeLow = timer.registerPrioritisedFrameTimeCallback(MonoTimePriority.Low, () => log.Add("low"));
+            timer.registerPrioritisedFrameTimeCallback(MonoTimePriority.High, () => log.Add("high"));
+            timer.registerPrioritisedFrameTimeCallback(MonoTimePriority.Normal, () => log.Add("normal"));
+            var removeFixed = timer.registerPrioritisedFixedTimeCallback(MonoTimePriority.Low, () => log.Add("fixed"));
             timer.registerFixedTimeCallback(() => log.Add("plainFixed"));
             Action removeOnce = null;
-            removeOnce = timer.registerPrioritsedFrameTimeCallback(MonoTimePriority.High, () => removeOnce());
-            timer.registerPrioritsedFrameTimeCallback(MonoTimePriority.High, () => log.Add("high2"));
+            removeOnce = timer.registerPrioritisedFrameTimeCallback(MonoTimePriority.High, () => removeOnce());
+            timer.registerPrioritisedFrameTimeCallback(MonoTimePriority.High, () => log.Add("high2"));
 
             Application.RunFrame();
             Assert.Equal("plainFixed fixed plain high high2 normal low", string.Join(" ", log));
@@ -142,7 +142,7 @@ namespace Game.Tests
             var log = new List<string>();
             var low = new Ticker(id, MonoTimePriority.Low, log);
             var high = new Ticker(id, MonoTimePriority.High, log);
-            var shared = MonoTimeDirvenFactory.instance.getSharedMonoTimerObject(id);
+            var shared = MonoTimeDrivenFactory.instance.getSharedMonoTimerObject(id);
             Assert.Same(shared, low.shared);
             Assert.Same(shared, high.shared);
 
@@ -160,9 +160,9 @@ namespace Game.Tests
             log.Clear();
             Application.RunFrame(0.1f);
             Assert.Empty(log);
-            var fresh = MonoTimeDirvenFactory.instance.getSharedMonoTimerObject(id);
+            var fresh = MonoTimeDrivenFactory.instance.getSharedMonoTimerObject(id);
             Assert.NotSame(shared, fresh);
-            MonoTimeDirvenFactory.instance.removeSharedMonoTimerObject(id);
+            MonoTimeDrivenFactory.instance.removeSharedMonoTimerObject(id);
         }
 
         [Fact]

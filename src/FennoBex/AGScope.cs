@@ -14,7 +14,7 @@ namespace FennoBex
 	public class AGScope : MonoScope
 	{
 		public string id="no id assigned";
-		private PropertyChangeBoardcaster boardcaster;
+		private PropertyChangeBroadcaster broadcaster;
 		MapScope _mapScope;
 		MapScope mapScope {
 			get {
@@ -51,10 +51,10 @@ namespace FennoBex
 		}
 
 		public AGScope(){
-			if (boardcaster == null) {
+			if (broadcaster == null) {
 				// Watchers read values through this scope, so contains and getProperty decide what
 				// they see.
-				boardcaster = new PropertyChangeBoardcaster (this.contains,this.getProperty);
+				broadcaster = new PropertyChangeBroadcaster (this.contains,this.getProperty);
 			}
 		}
 
@@ -75,20 +75,20 @@ namespace FennoBex
 		void OnDestroy()
 		{
 			dispose ();
-			if (boardcaster != null) {
-				boardcaster.dispose ();
+			if (broadcaster != null) {
+				broadcaster.dispose ();
 			}
-			boardcaster = null;
+			broadcaster = null;
 		}
 
 		public void dispose()
 		{
-			if (boardcaster != null) {
-				boardcaster.dispose ();
+			if (broadcaster != null) {
+				broadcaster.dispose ();
 			} else {
 				// When no broadcaster is present, a fresh one is made so monitoring still works
 				// after dispose.
-				boardcaster = new PropertyChangeBoardcaster (this.contains,this.getProperty);
+				broadcaster = new PropertyChangeBroadcaster (this.contains,this.getProperty);
 			}
 			if (_adaptor != null) {
 				_adaptor.dispose ();
@@ -115,24 +115,24 @@ namespace FennoBex
 
 		public override void monitorProperty (string key, Action<object> propertyChangeCallback)
 		{
-			if (boardcaster != null) {
-				boardcaster.monitorProperty (key, propertyChangeCallback);
+			if (broadcaster != null) {
+				broadcaster.monitorProperty (key, propertyChangeCallback);
 			} else {
-				LogUtil.log ("Boardcaster is null");
+				LogUtil.log ("Broadcaster is null");
 			}
 		}
 
 		public override void stopMonitoring(string key, Action<object> callback)
 		{
-			if(boardcaster!=null){
-				boardcaster.stopMonitoring (key, callback);
+			if(broadcaster!=null){
+				broadcaster.stopMonitoring (key, callback);
 			}
 		}
 
 		void handlePropertyChange (string key, object value)
 		{
-			if (boardcaster != null) {
-				boardcaster.issueChange (key, value);
+			if (broadcaster != null) {
+				broadcaster.issueChange (key, value);
 			}
 		}
 

@@ -68,7 +68,7 @@ public class MonoTimeDriven : MonoBehaviour {
     /**
      * Register a callback execute on fixed time under a certain priority
      */
-    public Action registerPrioritsedFixedTimeCallback(MonoTimePriority priority, Action a) {
+    public Action registerPrioritisedFixedTimeCallback(MonoTimePriority priority, Action a) {
         ensureInitPriorityList();
         pFixedTimeInUse = true;
         int ordinal = (int) priority;
@@ -84,7 +84,7 @@ public class MonoTimeDriven : MonoBehaviour {
     /**
      * Register a callback execute on frame time under a certain priority
      */
-    public Action registerPrioritsedFrameTimeCallback(MonoTimePriority priority, Action a) {
+    public Action registerPrioritisedFrameTimeCallback(MonoTimePriority priority, Action a) {
         ensureInitPriorityList();
         pFrameTimeInUse = true;
         int ordinal = (int) priority;
@@ -147,7 +147,7 @@ public class MonoTimeDriven : MonoBehaviour {
 
         if (!fixedTimeInUse && !frameTimeInUse && !pFixedTimeInUse && !pFrameTimeInUse) {
             // Instead of destroying object, to avoid game object creation every time
-            MonoTimeDirvenFactory.instance.removeSharedMonoTimerObject(gameObject.name);
+            MonoTimeDrivenFactory.instance.removeSharedMonoTimerObject(gameObject.name);
         }
     }
 

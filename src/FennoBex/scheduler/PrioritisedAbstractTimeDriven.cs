@@ -35,7 +35,7 @@ public abstract class PrioritisedAbstractTimeDriven : AbstractTimeDriven {
         if (needTimerObject) {
             // Objects sharing the same priorityListId share one timer object, so their callbacks
             // are ordered together by priority.
-            timerObject = MonoTimeDirvenFactory.instance.getSharedMonoTimerObject(priorityListId);
+            timerObject = MonoTimeDrivenFactory.instance.getSharedMonoTimerObject(priorityListId);
 
             if (needTimer) {
                 timer = timerObject.addOrGetComponent<MonoTimeDriven>();
@@ -50,25 +50,25 @@ public abstract class PrioritisedAbstractTimeDriven : AbstractTimeDriven {
     override protected void registerTimerCallbacks() {
         if (enableFixedTime) {
             // The delta is read when the callback runs, not when it is registered.
-            unregisterCallback += timer.registerPrioritsedFixedTimeCallback(
+            unregisterCallback += timer.registerPrioritisedFixedTimeCallback(
                 priority, () => { fixedTimeExecute(Time.fixedDeltaTime); }
             );
         }
 
         if (enableFrameTime) {
-            unregisterCallback += timer.registerPrioritsedFrameTimeCallback(
+            unregisterCallback += timer.registerPrioritisedFrameTimeCallback(
                 priority, () => { frameExecute(Time.deltaTime); }
             );
         }
 
         if (enableLateFixedTime) {
-            unregisterCallback += lateTimer.registerPrioritsedFixedTimeCallback(
+            unregisterCallback += lateTimer.registerPrioritisedFixedTimeCallback(
                 latePriority, () => { lateFixedTimeExecute(Time.fixedDeltaTime); }
             );
         }
 
         if (enableLateFrameTime) {
-            unregisterCallback += lateTimer.registerPrioritsedFrameTimeCallback(
+            unregisterCallback += lateTimer.registerPrioritisedFrameTimeCallback(
                 latePriority, () => { lateFrameExecute(Time.deltaTime); }
             );
         }

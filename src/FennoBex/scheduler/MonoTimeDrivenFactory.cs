@@ -21,8 +21,8 @@ public class MonoLateTimeDriven : MonoTimeDriven { }
 /// <summary>
 /// Hands out one shared timer GameObject per id, named after the id and kept across scene loads.
 /// </summary>
-public class MonoTimeDirvenFactory {
-    public static readonly MonoTimeDirvenFactory instance = new MonoTimeDirvenFactory();
+public class MonoTimeDrivenFactory {
+    public static readonly MonoTimeDrivenFactory instance = new MonoTimeDrivenFactory();
 
     private Dictionary<string, GameObject> sharedObjects = new Dictionary<string, GameObject>();
 

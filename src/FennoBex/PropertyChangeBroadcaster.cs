@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace FennoBex
 {
-	public class PropertyChangeBoardcaster
+	public class PropertyChangeBroadcaster
 	{
 		/// <summary>
 		/// Callbacks per key; a key's list is removed once its last callback stops.
@@ -14,7 +14,7 @@ namespace FennoBex
 		private Function<string,bool> containsFn;
 		private Function<string,object> queryFn;
 
-		public PropertyChangeBoardcaster (Function<string,bool> containsFn,Function<string,object> queryFn)
+		public PropertyChangeBroadcaster (Function<string,bool> containsFn,Function<string,object> queryFn)
 		{
 			this.queryFn=queryFn;
 			this.containsFn=containsFn;
