@@ -23,8 +23,8 @@ public class TestScreen : UIPanelElement
 
     private TestScreen()
     {
-        this.attachSubMap(loginbutton, "loginButton");
-        loginbutton.setLeftClick(new Procedure(delegate () { NetClientWrapper.Login(); }));
+        this.attachSubMap(loginButton, "loginButton");
+        loginButton.setLeftClick(new Procedure(delegate () { NetClientWrapper.Login(); }));
 
         this.attachSubMap(submitScoreButton, "submitScoreButton");
         submitScoreButton.setLeftClick(new Procedure(delegate ()
@@ -49,7 +49,7 @@ public class TestScreen : UIPanelElement
     ButtonElement submitScoreButton = new ButtonElement();
     ButtonElement highscoreButton = new ButtonElement();
 
-    ButtonElement loginbutton = new ButtonElement();
+    ButtonElement loginButton = new ButtonElement();
 
     ButtonElement backButton = new ButtonElement();
 }

@@ -8,10 +8,6 @@ using UnityEngine;
 /// </summary>
 public class UILoader : MonoBehaviour
 {
-    public UILoader()
-    {
-    }
-
     private void Awake()
     {
         // The root must load first so the panels have a parent.

@@ -14,7 +14,7 @@ namespace FennoBex
 		private MutableMap<string, object> mutableMap;
 		private Action<string, object> onPropertyChange;
 
-		char[] seperators = new char[] { ',',':','(',')','\t' };
+		char[] separators = new char[] { ',',':','(',')','\t' };
 		/// <summary>
 		/// Characters trimmed from the front of a colour string, so text such as "RGBA(1, 0, 0, 1)"
 		/// leaves just the numbers.
@@ -95,10 +95,10 @@ namespace FennoBex
 				if (typeof(T) == typeof(float) || typeof(T) == typeof(double)) {
 					return Convert.ToSingle(mutableMap [key]);
 				}else if (typeof(T) == typeof(UnityEngine.Color)) {
-				    var txrg= mutableMap [key].ToString();
+				    var colorText= mutableMap [key].ToString();
 					// Empty pieces are kept in the split, so "RGBA(1, 0, 0, 1)" gives more than
 					// four entries; only the first four are read.
-					var strs= txrg.TrimStart(rgba).Split(seperators);
+					var strs= colorText.TrimStart(rgba).Split(separators);
 					if(strs.Length==3){
 						return new UnityEngine.Color(float.Parse(strs[0]), float.Parse(strs[1]), float.Parse(strs[2]));
 					}

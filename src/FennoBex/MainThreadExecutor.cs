@@ -107,7 +107,7 @@ public static class ThreadUtil
     /// </summary>
     public static void executeInThread(ThreadStart action)
     {
-        ThreadStart thradFunc = () =>
+        ThreadStart threadFunc = () =>
         {
             try
             {
@@ -122,7 +122,7 @@ public static class ThreadUtil
             }
         };
 
-        new Thread(thradFunc).Start();
+        new Thread(threadFunc).Start();
     }
 
     public static Future<bool> executeInThreadWithFuture(ThreadStart action)

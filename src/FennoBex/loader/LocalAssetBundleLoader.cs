@@ -130,8 +130,8 @@ namespace FennoBex.loader
 			promise.setProgressFn (()=>(loadRequest.progress));
 			yield return loadRequest;
 			// A cast that fails gives null, which is resolved like a normal result.
-			var ab = loadRequest.asset as T;
-			promise.resolve (ab);
+			var asset = loadRequest.asset as T;
+			promise.resolve (asset);
 		}
 	}
 }
