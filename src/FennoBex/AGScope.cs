@@ -63,7 +63,7 @@ namespace FennoBex
 		public override void setProperty (Map<string, object> map)
 		{
 			// Replacing the map rebuilds the merge, keeping the adaptor's values if it exists.
-			merged = hasAdaptor?(Map<string, object>)new MergedMap<string,object>(map, adaptor.map):map;
+			merged = hasAdaptor?new MergedMap<string,object>(map, adaptor.map):map;
 			mapScope.setProperty(map);
 		}
 
@@ -192,12 +192,12 @@ namespace FennoBex
 				dispatchPropertyChange (key, pair.Value);
 			}
 			registration=map.register(
-									(Procedure<string,object>)((key,value)=>{
+									(key,value)=>{
 										dispatchPropertyChange(key,value);
 										addKey(key,value);
-									}),
-									(Procedure<string,object>)removeKey,
-									(Procedure<string,object,object>)dispatchPropertyChange
+									},
+									removeKey,
+									dispatchPropertyChange
 								);
 		}
 

@@ -68,8 +68,7 @@ namespace FennoBex
 		/// </summary>
 		public void setProperty(Dictionary<string, object> dict)
 		{
-			var keys = dict.Keys;
-			foreach (var key in keys) {
+			foreach (var key in dict.Keys) {
 				removeProperty (key);
 			}
 			foreach (var kv in dict) {

@@ -31,8 +31,7 @@ namespace FennoBex {
          * The retry attempt starts only after the previous task execution has completed
          */
         public void executeWithRetry(Function<RetrySupport, IEnumerator> task) {
-            RetrySupportImpl sup = new RetrySupportImpl();
-            this.executeWithRetry(task, sup);
+            this.executeWithRetry(task, new RetrySupportImpl());
         }
 
         /// <summary>

@@ -44,10 +44,7 @@ namespace SynoRel.datastructure
         {
             if (stack.Count > 0)
             {
-                var top = stack.Count - 1;
-                var item = stack[top];
-
-                return item;
+                return stack[stack.Count - 1];
             }
             else
             {

@@ -129,15 +129,13 @@ public class ShiftedIndexSeq<V> : Seq<V> {
         if (startIdx >= size) return idx;
         // Adding size keeps the left operand non-negative. With size 5 and startIdx 3, origin 1
         // maps to (1-3+5)%5 = 3.
-        int shiftedIdx = (idx - startIdx + size) % size;
-        return shiftedIdx;
+        return (idx - startIdx + size) % size;
     }
 
     private int thisIdxToOriginIdx(int idx) {
         if (startIdx >= size) return idx;
         // With size 5 and startIdx 3, view index 4 maps to (4+3+5)%5 = 2.
-        int idx0 = (idx + startIdx + size) % size;
-        return idx0;
+        return (idx + startIdx + size) % size;
     }
 }
 
