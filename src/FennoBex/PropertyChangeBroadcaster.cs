@@ -23,16 +23,16 @@ namespace FennoBex
 		/// <summary>
 		/// Shared scratch field reused by monitorProperty and stopMonitoring.
 		/// </summary>
-		List<Action<object>> opc;
+		List<Action<object>> keyCallbacks;
 
 		public void monitorProperty (string key, Action<object> propertyChangeCallback)
 		{
 			
-			if(!propertyChangeCallbacks.TryGetValue(key, out opc)){
-				opc = new List<Action<object>> ();
-				propertyChangeCallbacks.Add (key,opc);
+			if(!propertyChangeCallbacks.TryGetValue(key, out keyCallbacks)){
+				keyCallbacks = new List<Action<object>> ();
+				propertyChangeCallbacks.Add (key,keyCallbacks);
 			}
-			opc.Add(propertyChangeCallback);
+			keyCallbacks.Add(propertyChangeCallback);
 			// A new watcher is called at once with the current value when the key already exists.
 			if (containsFn (key) ) {
 				propertyChangeCallback (queryFn(key));
@@ -41,11 +41,11 @@ namespace FennoBex
 
 		public void stopMonitoring(string key,Action<object> callback)
 		{
-			if(propertyChangeCallbacks.TryGetValue(key, out opc)){
-				opc.Remove(callback);
-				if(opc.Count==0){
+			if(propertyChangeCallbacks.TryGetValue(key, out keyCallbacks)){
+				keyCallbacks.Remove(callback);
+				if(keyCallbacks.Count==0){
 					propertyChangeCallbacks.Remove (key);
-					opc = null;
+					keyCallbacks = null;
 				}
 			}
 		}
